@@ -1,0 +1,5 @@
+using MelveVo.Plugin.Misc.MetaTagManager.Domain;
+
+namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
+{
+}

@@ -1,0 +1,7 @@
+namespace MelveVo.Plugin.Misc.MetaTagManager.Domain;
+
+public class JueryAnswer
+{
+    public int id { get; set; }
+    public string name { get; set; }
+}
