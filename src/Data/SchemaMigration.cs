@@ -27,9 +27,9 @@ public class SchemaMigration : Migration
         Create.TableFor<MetaTagManufacturer>();
         Create.TableFor<MetaTagCondition>();
 
-        Create.Index("IX_MetaTagProduct_ProductId").OnTable(nameof(MetaTagProduct)).OnColumn(nameof(MetaTagProduct.ProductId)).Ascending().WithOptions().NonClustered();
-        Create.Index("IX_MetaTagCategory_CategoryId").OnTable(nameof(MetaTagCategory)).OnColumn(nameof(MetaTagCategory.CategoryId)).Ascending().WithOptions().NonClustered();
-        Create.Index("IX_MetaTagManufacturer_ManufacturerId").OnTable(nameof(MetaTagManufacturer)).OnColumn(nameof(MetaTagManufacturer.ManufacturerId)).Ascending().WithOptions().NonClustered();
+        Create.Index("IX_MetaTagProduct_ProductId").OnTable("ZENDATRA_MetaTagManager_Products").OnColumn(nameof(MetaTagProduct.ProductId)).Ascending().WithOptions().NonClustered();
+        Create.Index("IX_MetaTagCategory_CategoryId").OnTable("ZENDATRA_MetaTagManager_Categories").OnColumn(nameof(MetaTagCategory.CategoryId)).Ascending().WithOptions().NonClustered();
+        Create.Index("IX_MetaTagManufacturer_ManufacturerId").OnTable("ZENDATRA_MetaTagManager_Manufacturers").OnColumn(nameof(MetaTagManufacturer.ManufacturerId)).Ascending().WithOptions().NonClustered();
     }
 
     /// <summary>

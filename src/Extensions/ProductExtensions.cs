@@ -1,16 +1,11 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Nop.Core.Domain.Directory;
-using Nop.Core.Domain.Tax;
 using Nop.Core.Infrastructure;
 using Nop.Services.Catalog;
 using Nop.Services.Common;
-using Nop.Services.Directory;
 using Nop.Services.Localization;
-using Nop.Services.Orders;
 using Nop.Services.Plugins;
-using Nop.Services.Tax;
 using Nop.Core.Domain.Catalog;
 
 namespace MelveVo.Plugin.Misc.MetaTagManager.Extensions;

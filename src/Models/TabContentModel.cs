@@ -5,7 +5,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Models
     /// <summary>
     /// Represents a model tab content
     /// </summary>
-    public partial class TabContentModel : BaseNopModel
+    public partial record TabContentModel : BaseNopModel
     {
         #region Properties
 

@@ -52,6 +52,9 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         Task InsertMetaTagConditionAsync(MetaTagCondition metaTagCondition);
         Task UpdateMetaTagConditionAsync(MetaTagCondition metaTagCondition);
 
+        Task<IList<(int ConditionTypeId, string ConditionTypeName)>> GetConditionTypeAdjustmentsByIdAsync(int conditionTypeId);
+        Task<IList<(int ConditionProductId, string ConditionProductName)>> GetConditionProductAdjustmentsByIdAsync(int conditionProductId);
+
         Task<MetaTag> GetMetaTagByPageAsync( MetaTagType metaTagType, string controller, string action, int entityId = 0, int storeId = 0, bool secodnpage = false);
 
     }

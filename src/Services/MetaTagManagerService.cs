@@ -8,13 +8,11 @@ using Nop.Services.Catalog;
 using Nop.Core.Domain.Catalog;
 using Nop.Services.Logging;
 using MelveVo.Plugin.Misc.MetaTagManager.Logger;
-using Nop.Services.Customers;
 using Nop.Services.Stores;
 using MelveVo.Plugin.Misc.MetaTagManager.Infrastructure.Cache;
 using Nop.Core.Domain.Customers;
 using Nop.Services.Localization;
 using MelveVo.Plugin.Misc.MetaTagManager.Extensions;
-using Nop.Services.Media;
 using Nop.Core.Caching;
 
 namespace MelveVo.Plugin.Misc.MetaTagManager.Services
@@ -33,6 +31,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         private readonly ICategoryService _categoryService;
         private readonly IManufacturerService _manufacturerService;
         private readonly ISpecificationAttributeService _specificationAttributeService;
+        private readonly ILocalizationService _localizationService;
         private readonly IStaticCacheManager _staticCacheManager;
         private readonly ILogger _ilogger;
         private readonly MetaTagManagerSettings _metaTagManagerSettings;
@@ -55,6 +54,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             ISpecificationAttributeService specificationAttributeService,
             IStaticCacheManager staticCacheManager,
             ILogger logger,
+            ILocalizationService localizationService,
             MetaTagManagerSettings metaTagManagerSettings)
         {
             _metaTagMapRepository = metaTagMapRepository;
@@ -68,6 +68,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             _manufacturerService = manufacturerService;
             _specificationAttributeService = specificationAttributeService;
             _staticCacheManager = staticCacheManager;
+            _localizationService = localizationService;
             _ilogger = logger;
             _metaTagManagerSettings = metaTagManagerSettings;
             _logMode = _metaTagManagerSettings.showDebugInfo;
@@ -342,6 +343,36 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                 throw new ArgumentNullException(nameof(metaTagCondition));
 
             await _metaTagConditionMapRepository.UpdateAsync(metaTagCondition);
+        }
+
+        #endregion
+
+        #region Condition adjustments
+
+        /// <summary>
+        /// Gets the condition types with their localized names
+        /// </summary>
+        /// <param name="conditionTypeId">Identifier of the selected condition type</param>
+        public virtual async Task<IList<(int ConditionTypeId, string ConditionTypeName)>> GetConditionTypeAdjustmentsByIdAsync(int conditionTypeId)
+        {
+            var result = new List<(int ConditionTypeId, string ConditionTypeName)>();
+            foreach (var conditionType in Enum.GetValues<ConditionTypeAdjustment>())
+                result.Add(((int)conditionType, await _localizationService.GetLocalizedEnumAsync(conditionType)));
+
+            return result;
+        }
+
+        /// <summary>
+        /// Gets the product condition properties with their localized names
+        /// </summary>
+        /// <param name="conditionProductId">Identifier of the selected product condition property</param>
+        public virtual async Task<IList<(int ConditionProductId, string ConditionProductName)>> GetConditionProductAdjustmentsByIdAsync(int conditionProductId)
+        {
+            var result = new List<(int ConditionProductId, string ConditionProductName)>();
+            foreach (var conditionProduct in Enum.GetValues<ConditionProductAdjustment>())
+                result.Add(((int)conditionProduct, await _localizationService.GetLocalizedEnumAsync(conditionProduct)));
+
+            return result;
         }
 
         #endregion

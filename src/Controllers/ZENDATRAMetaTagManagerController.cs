@@ -6,7 +6,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Nop.Services.Configuration;
 using Nop.Services.Localization;
-using Nop.Services.Media;
 using Nop.Services.Messages;
 using Nop.Services.Security;
 using Nop.Web.Framework;
@@ -29,7 +28,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
 {
     [AuthorizeAdmin]
     [Area("Admin")]
-    public class MetaTagManagerSettingsController : BasePluginController
+    public class ZENDATRAMetaTagManagerController : BasePluginController
     {
 
         #region Fields
@@ -49,7 +48,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
 
         #region Constructors
 
-        public MetaTagManagerSettingsController(
+        public ZENDATRAMetaTagManagerController(
             INopHtmlHelper nopHtmlHelper,
             ISettingService settingService,
             ILocalizationService localizationService,
@@ -167,7 +166,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
 
             _logger.ClearLogFile();
 
-            return RedirectToAction("List", "LogProperty", new { area = "Admin" });
+            return RedirectToAction(nameof(Configure));
         }
 
         public async Task<IActionResult> GetLogFile()
@@ -183,7 +182,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
             }
             else
             {
-                return RedirectToAction("List", "LogProperty", new { area = "Admin" });
+                return RedirectToAction(nameof(Configure));
             }
 
         }
