@@ -22,6 +22,20 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Mapper
             CreateMap<MetaTagModel, MetaTag>()
                 .ForMember(entity => entity.MetaTagType, options => options.Ignore())
             ;
+
+            CreateMap<MetaTagCondition, MetaTagConditionPopUpModel>()
+                .ForMember(model => model.AvailableConditionTypes, options => options.Ignore())
+                .ForMember(model => model.AvailableConditionProperties, options => options.Ignore())
+                .ForMember(model => model.AvailableConditionOperators, options => options.Ignore())
+                .ForMember(model => model.AvailableConditionValues, options => options.Ignore())
+                .ForMember(model => model.ConditionValueComboBox, options => options.Ignore())
+            ;
+
+            CreateMap<MetaTagConditionPopUpModel, MetaTagCondition>()
+                .ForMember(entity => entity.ConditionGroupId, options => options.Ignore())
+                .ForMember(entity => entity.ConditionType, options => options.Ignore())
+                .ForMember(entity => entity.ConditionOperator, options => options.Ignore())
+            ;
         }
 
         /// <summary>
