@@ -46,35 +46,23 @@ namespace Nop.Web.Framework.UI
             _storeContext = storeContext;
         }
 
-        private async Task<IHtmlContent> GenerateAsync(Func<Store, string> storeDefault, string part, bool addDefault)
+        /// <summary>The store's default value; a page's part replaces it, or follows it in a title</summary>
+        private async Task<IHtmlContent> GenerateAsync(System.Linq.Expressions.Expression<Func<Store, string>> storeDefault, string part, bool addDefault)
         {
-            var store = await _storeContext.GetCurrentStoreAsync();
-            var value = storeDefault(store) ?? string.Empty;
+            var value = await _localizationService.Value.GetLocalizedAsync(await _storeContext.GetCurrentStoreAsync(), storeDefault) ?? string.Empty;
             if (!string.IsNullOrEmpty(part))
                 value = addDefault && !string.IsNullOrEmpty(value) ? $"{value}. {part}" : part;
             return new HtmlString(_htmlEncoder.Encode(value));
         }
 
-        public virtual async Task<IHtmlContent> GenerateTitleAsync(bool addDefaultTitle = true, string part = "")
-        {
-            var store = await _storeContext.GetCurrentStoreAsync();
-            var title = await _localizationService.Value.GetLocalizedAsync(store, s => s.DefaultTitle);
-            return await GenerateAsync(_ => title, part, addDefaultTitle);
-        }
+        public virtual Task<IHtmlContent> GenerateTitleAsync(bool addDefaultTitle = true, string part = "") =>
+            GenerateAsync(s => s.DefaultTitle, part, addDefaultTitle);
 
-        public virtual async Task<IHtmlContent> GenerateMetaDescriptionAsync(string part = "")
-        {
-            var store = await _storeContext.GetCurrentStoreAsync();
-            var description = await _localizationService.Value.GetLocalizedAsync(store, s => s.DefaultMetaDescription);
-            return await GenerateAsync(_ => description, part, false);
-        }
+        public virtual Task<IHtmlContent> GenerateMetaDescriptionAsync(string part = "") =>
+            GenerateAsync(s => s.DefaultMetaDescription, part, false);
 
-        public virtual async Task<IHtmlContent> GenerateMetaKeywordsAsync(string part = "")
-        {
-            var store = await _storeContext.GetCurrentStoreAsync();
-            var keywords = await _localizationService.Value.GetLocalizedAsync(store, s => s.DefaultMetaKeywords);
-            return await GenerateAsync(_ => keywords, part, false);
-        }
+        public virtual Task<IHtmlContent> GenerateMetaKeywordsAsync(string part = "") =>
+            GenerateAsync(s => s.DefaultMetaKeywords, part, false);
     }
 }
 
