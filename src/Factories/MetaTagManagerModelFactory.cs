@@ -462,17 +462,17 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
             {
                 case 1: //category
                 case 2: //manufacturer
-                case 5: //attribute - CheckBox (boolean)
-                case 6: //product Is type
-                case 7: //product has tier availabled
-                case 9: //product is category
+                case 5: //pre-order
+                case 6: //free shipping
+                case 7: //has special price
+                case 9: //has old price
                     availableConditionOperators.Add(ConditionOperatorAdjustment.EqualTo);
                     availableConditionOperators.Add(ConditionOperatorAdjustment.NotEqualTo);
                     break;
-                case 3: //product price
-                case 4: //product weight
-                case 8: //product stock quantity
-                case 10: //product create, update, or dispaly order
+                case 3: //price
+                case 4: //quantity
+                case 8: //product age in days
+                case 10: //discount
                     availableConditionOperators.Add(ConditionOperatorAdjustment.EqualTo);
                     availableConditionOperators.Add(ConditionOperatorAdjustment.NotEqualTo);
                     availableConditionOperators.Add(ConditionOperatorAdjustment.LessThan);
@@ -534,64 +534,22 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
 
                     model.ConditionValueComboBox = true;
                     break;
-                case 5:
+                case 5: //pre-order
+                case 6: //free shipping
+                case 7: //has special price
+                case 9: //has old price
                     model.AvailableConditionValues.Add(new SelectListItem
                     {
                         Text = "True",
                         Value = "1",
-                        Selected = model.ConditionOperatorId == 0
+                        Selected = model.ConditionValueId > 0
                     });
                     model.AvailableConditionValues.Add(new SelectListItem
                     {
                         Text = "False",
                         Value = "0",
-                        Selected = 1 == model.ConditionOperatorId
+                        Selected = model.ConditionValueId == 0
                     });
-                    model.ConditionValueComboBox = true;
-                    break;
-                case 6:
-                    model.AvailableConditionValues.Add(new SelectListItem
-                    {
-                        Text = "Simple Product",
-                        Value = "5",
-                        Selected = model.ConditionOperatorId == 0
-                    });
-                    model.AvailableConditionValues.Add(new SelectListItem
-                    {
-                        Text = "Grouped (Associated) Product",
-                        Value = "10",
-                        Selected = model.ConditionOperatorId == 10
-                    });
-                    model.ConditionValueComboBox = true;
-                    break;
-                case 7:
-                    model.AvailableConditionValues.Add(new SelectListItem
-                    {
-                        Text = "True",
-                        Value = "2",
-                        Selected = model.ConditionOperatorId == 2
-                    });
-                    model.AvailableConditionValues.Add(new SelectListItem
-                    {
-                        Text = "False",
-                        Value = "1",
-                        Selected = 1 == model.ConditionOperatorId
-                    });
-                    model.ConditionValueComboBox = true;
-                    break;
-                case 9:
-                    var productCategories = await _categoryService.GetAllCategoriesAsync(0, true);
-
-                    foreach (var category in productCategories)
-                    {
-                        model.AvailableConditionValues.Add(new SelectListItem
-                        {
-                            Text = await _localizationService.GetLocalizedAsync(category, x => x.Name, showHidden: true),
-                            Value = category.Id.ToString(),
-                            Selected = category.Id == model.ConditionValueId
-                        });
-                    }
-
                     model.ConditionValueComboBox = true;
                     break;
                 default:
