@@ -172,7 +172,7 @@ public class WebHelper(IHttpContextAccessor httpContextAccessor, IRepository<Sto
         if (request != null && request.Host.HasValue)
             return $"{request.Scheme}://{request.Host.Value}/";
         var url = storeRepository.Table.OrderBy(s => s.DisplayOrder).ThenBy(s => s.Id).Select(s => s.Url).FirstOrDefault();
-        return string.IsNullOrWhiteSpace(url) ? "http://127.0.0.1/" : url.TrimEnd('/') + "/";
+        return string.IsNullOrWhiteSpace(url) ? "http://localhost/" : url.TrimEnd('/') + "/";
     }
 
     public string GetStoreLocation(bool? useSsl = null) => GetStoreHost(useSsl ?? false);
