@@ -41,10 +41,14 @@ namespace Nop.Data.Mapping
             typeof(float), typeof(string), typeof(DateTime), typeof(Guid)
         ];
 
-        private static List<INameCompatibility> Compatibilities => AppDomain.CurrentDomain.GetAssemblies()
+        /// <summary>The classes of the loaded assemblies that can be made</summary>
+        internal static IEnumerable<Type> LoadedClasses() => AppDomain.CurrentDomain.GetAssemblies()
             .Where(a => !a.IsDynamic)
             .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-            .Where(t => typeof(INameCompatibility).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
+            .Where(t => t.IsClass && !t.IsAbstract);
+
+        private static List<INameCompatibility> Compatibilities => LoadedClasses()
+            .Where(t => typeof(INameCompatibility).IsAssignableFrom(t))
             .Select(t => (INameCompatibility)Activator.CreateInstance(t))
             .ToList();
 
@@ -85,9 +89,7 @@ namespace Nop.Data.Extensions
             var table = (CreateTableExpressionBuilder)expressionRoot.Table(NameCompatibilityManager.GetTableName(type));
             table.WithColumn(NameCompatibilityManager.GetColumnName(type, nameof(BaseEntity.Id))).AsInt32().PrimaryKey().Identity();
 
-            var builderType = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-                .FirstOrDefault(t => !t.IsAbstract && typeof(NopEntityBuilder<TEntity>).IsAssignableFrom(t));
+            var builderType = NameCompatibilityManager.LoadedClasses().FirstOrDefault(t => typeof(NopEntityBuilder<TEntity>).IsAssignableFrom(t));
             if (builderType != null)
                 ((IEntityBuilder)Activator.CreateInstance(builderType)).MapEntity(table);
 
