@@ -252,6 +252,17 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
             }
 
             #region Catalog Pages 
+            #region Catalog Collection
+
+            if (controller.Equals("Catalog", StringComparison.InvariantCultureIgnoreCase) &&
+                action.Equals("Collection", StringComparison.InvariantCultureIgnoreCase))
+            {
+                entityId = (int)routeData.Values["collectionId"];
+                return (MetaTagType.Collection, controller, action, entityId, custompageslug);
+
+            }
+            #endregion 
+            
             // catalog Product / NewProducts
             if (controller.Equals("Catalog", StringComparison.InvariantCultureIgnoreCase) ||
                 controller.Equals("Product", StringComparison.InvariantCultureIgnoreCase))
@@ -348,17 +359,6 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
                 return (MetaTagType.ContactUs, controller, action, entityId, custompageslug);
             }
 
-            #region Catalog Collection
-
-            if (controller.Equals("Catalog", StringComparison.InvariantCultureIgnoreCase) &&
-                action.Equals("Collection", StringComparison.InvariantCultureIgnoreCase))
-            {
-                entityId = (int)routeData.Values["collectionId"];
-                return (MetaTagType.Collection, controller, action, entityId, custompageslug);
-
-            }
-            #endregion 
-            
             #endregion
             #region Blog, News and Article Pages
 

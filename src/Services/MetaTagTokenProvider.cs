@@ -439,7 +439,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                 MetaTagType.SearchPage, MetaTagType.ArticleTopPage, MetaTagType.NewsTopPage, MetaTagType.BlogsTopPage,
                 MetaTagType.ProductTagPage, MetaTagType.BlogPostTagPage, MetaTagType.BlogByMonthPage }.Contains(metaTagType))
             {
-                list.Add("%PageIndex%");
+                list.Add("%page.no%");
             }
 
             if (new[] { MetaTagType.Product, MetaTagType.Category, MetaTagType.Manufacturer, MetaTagType.Vendor, MetaTagType.NewsOnePage, MetaTagType.BlogsOnePage }.Contains(metaTagType))

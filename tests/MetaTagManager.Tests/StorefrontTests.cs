@@ -1,4 +1,5 @@
 using MelveVo.Plugin.Misc.MetaTagManager.Domain;
+using MelveVo.Plugin.Misc.MetaTagManager.Services;
 using Nop.Services.Localization;
 using Xunit;
 
@@ -24,7 +25,7 @@ public class StorefrontTests : ShopTest
             (MetaTagType.NewProducts, "/Product/NewProducts"), (MetaTagType.ContactUs, "/Common/ContactUs"), (MetaTagType.ArticleOnePage, "/Articles/ArticleDetails/1"),
             (MetaTagType.NewsOnePage, "/News/NewsItem/1"), (MetaTagType.BlogsOnePage, "/Blog/BlogPost/1"), (MetaTagType.ProductTagPage, "/Category/ProductsByTag/1"),
             (MetaTagType.BlogPostTagPage, "/Blog/BlogByTag/news"), (MetaTagType.ProductReviewPage, "/Product/ProductReviews/1"),
-            (MetaTagType.BlogByMonthPage, "/Blog/ByMonth/2026-12"), (MetaTagType.Custom, "/ShoppingCart/Cart")
+            (MetaTagType.BlogByMonthPage, "/Blog/ByMonth/2026-12"), (MetaTagType.Collection, "/Catalog/Collection/1"), (MetaTagType.Custom, "/ShoppingCart/Cart")
         };
         foreach (var (type, _) in pages)
             await AddTagAsync(type, $"{type} page", t => { t.ControllerName = "ShoppingCart"; t.ActionName = "Cart"; });
@@ -38,7 +39,9 @@ public class StorefrontTests : ShopTest
     {
         var tag = await AddTagAsync(MetaTagType.Product, "%ProductName% | %StoreName%", t => t.MetaDescription = "%meta.title% - %ProductCategory%");
         await Get<ILocalizedEntityService>().SaveLocalizedValueAsync(tag, t => t.MetaTitle, "%SKU% kaufen", 2);
-        await AddTagAsync(MetaTagType.Category, "Page %page.no%", t => t.ForSecondPages = true);
+        var tokens = Get<IMetaTagTokenProvider>();
+        var pageToken = tokens.GetMetaTagTokens(MetaTagType.Category).Except(tokens.GetMetaTagTokens(MetaTagType.HomePage)).First();
+        await AddTagAsync(MetaTagType.Category, $"Page {pageToken}", t => t.ForSecondPages = true);
 
         Assert.Equal(("Contoso Notebook 14 | Stand-in shop", "Stand-in shop - Notebooks", "Contoso Notebook 14 | Stand-in shop keywords"), await HeadAsync("/Product/Product/1"));
         Assert.Equal("CN-14 kaufen", (await HeadAsync("/Product/Product/1?languageid=2")).Title);
