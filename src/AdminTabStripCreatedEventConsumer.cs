@@ -4,17 +4,14 @@ using Microsoft.AspNetCore.Http;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Events;
 using Nop.Core.Infrastructure;
-using Nop.Core.Plugins;
 using Nop.Services.Catalog;
 using Nop.Services.Events;
 using Nop.Services.Localization;
 using Nop.Services.Logging;
 using Nop.Services.Plugins;
 using Nop.Services.Security;
-using Nop.Services.Seo;
 using Nop.Web.Areas.Admin.Models.Catalog;
 using Nop.Web.Framework.Events;
-using Nop.Web.Infrastructure.Cache;
 using System;
 using System.Text;
 
@@ -29,7 +26,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
         /// Handle event
         /// </summary>
         /// <param name="eventMessage">Event</param>
-        public void HandleEvent(AdminTabStripCreated eventMessage)
+        public async Task HandleEventAsync(AdminTabStripCreated eventMessage)
         {
             if (eventMessage?.Helper == null)
                 return;
@@ -45,7 +42,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
 
             string tabStripName = eventMessage.TabStripName;
 
-            var pluginDescriptor = EngineContext.Current.Resolve<IPluginFinder>().GetPluginDescriptorBySystemName(PluginLog.SystemName, LoadPluginsMode.InstalledOnly);
+            var pluginDescriptor = await EngineContext.Current.Resolve<IPluginService>().GetPluginDescriptorBySystemNameAsync<IPlugin>(PluginLog.SystemName, LoadPluginsMode.InstalledOnly);
 
             if (pluginDescriptor == null ||
                 !(pluginDescriptor.Installed))
@@ -84,7 +81,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
             if (entityId == 0)
                 return;
 
-            string tabName = EngineContext.Current.Resolve<ILocalizationService>().GetResource("Plugins.MelveVo.MetaTagManager.CaptionTitle");
+            string tabName = await EngineContext.Current.Resolve<ILocalizationService>().GetResourceAsync("Plugins.MelveVo.MetaTagManager.CaptionTitle");
             string tabContent =  String.Format("<div id=\"metatagmanager\" data-entityGroup=\"{0}\" data-entityId=\"{1}\"> </div>", entityGroup, entityId);                       
             string blockId = "FNSPMTM_MTM";
             string tabItem = String.Format("{{ text: '{2}', content: '{1}', value: '{0}' }}", blockId, tabContent, tabName);

@@ -9,7 +9,7 @@ using Nop.Services.Plugins;
 namespace Nop.Web.Services;
 
 /// <summary>Reads plugin.json, keeps which plugins are installed (App_Data/plugins.json) and runs their installation migrations</summary>
-public class PluginManager
+public class PluginManager : IPluginService
 {
     private static readonly JsonSerializerOptions _jsonOptions = new() { PropertyNameCaseInsensitive = true };
     private readonly string _installedFile;
@@ -54,6 +54,10 @@ public class PluginManager
 
     /// <summary>The installed plugin that implements T, if any</summary>
     public T GetInstalledPlugin<T>(IServiceProvider services) where T : class => Descriptor.Installed ? GetPlugin(services) as T : null;
+
+    /// <summary>The plugin's descriptor, if it has that system name and is installed</summary>
+    public Task<PluginDescriptor> GetPluginDescriptorBySystemNameAsync<TPlugin>(string systemName, LoadPluginsMode loadMode = LoadPluginsMode.InstalledOnly) where TPlugin : class, IPlugin =>
+        Task.FromResult(Descriptor.SystemName == systemName && Descriptor.Installed ? Descriptor : null);
 
     private void RunInstallationMigrations(IServiceProvider services, bool up)
     {

@@ -17,6 +17,7 @@ using Nop.Services.Events;
 using Nop.Services.Localization;
 using Nop.Services.Messages;
 using Nop.Services.News;
+using Nop.Services.Plugins;
 using Nop.Services.Security;
 using Nop.Services.Stores;
 using Nop.Services.Vendors;
@@ -46,6 +47,7 @@ services.AddControllersWithViews().ConfigureApplicationPartManager(manager =>
 services.AddFluentValidationAutoValidation();
 services.AddWebOptimizer();
 services.AddSingleton(pluginManager);
+services.AddSingleton<IPluginService>(pluginManager);
 services.AddSingleton<AppSettings>();
 services.AddSingleton<IStaticCacheManager, MemoryStaticCacheManager>();
 services.AddScoped(_ => new NopDataConnection(connectionString));

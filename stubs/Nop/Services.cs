@@ -239,6 +239,17 @@ namespace Nop.Services.Plugins
         Task UpdateAsync(string currentVersion, string targetVersion);
     }
 
+    public enum LoadPluginsMode
+    {
+        InstalledOnly = 0
+    }
+
+    /// <summary>Finds the plugins' descriptors</summary>
+    public interface IPluginService
+    {
+        Task<PluginDescriptor> GetPluginDescriptorBySystemNameAsync<TPlugin>(string systemName, LoadPluginsMode loadMode = LoadPluginsMode.InstalledOnly) where TPlugin : class, IPlugin;
+    }
+
     public abstract class BasePlugin : IPlugin
     {
         public virtual PluginDescriptor PluginDescriptor { get; set; }

@@ -269,6 +269,17 @@ namespace Nop.Web.Framework.Extensions
     }
 }
 
+namespace Nop.Web.Framework.Events
+{
+    /// <summary>An admin page's tab strip was made (older versions); no page of the 4.60 host raises it</summary>
+    public class AdminTabStripCreated
+    {
+        public IHtmlHelper Helper { get; set; }
+        public string TabStripName { get; set; }
+        public IList<IHtmlContent> BlocksToRender { get; } = new List<IHtmlContent>();
+    }
+}
+
 namespace Nop.Web.Areas.Admin.Factories
 {
     public interface IBaseAdminModelFactory
