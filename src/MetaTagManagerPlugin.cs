@@ -225,8 +225,8 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
             if(settings.Version < actualVersion)
             {
                 settings.Version = actualVersion;
-                await settingService.SaveSettingAsync(settings);
                 await InstallLocaleResources.UpdateAsync();
+                await settingService.SaveSettingAsync(settings);
                 
             }
             #endregion

@@ -34,8 +34,8 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
                 var settingService = EngineContext.Current.Resolve<ISettingService>();
                 var context = EngineContext.Current.Resolve<MetaTagManagerObjectContext>();
                 settings.Version = 112;
-                settingService.SaveSetting(settings);
                 context.UpdateInstallationScript(settings.Version);
+                settingService.SaveSetting(settings);
             }
         }
 

@@ -18,7 +18,7 @@ public class MetaTagBuilder : NopEntityBuilder<MetaTag>
         table
             .WithColumn(nameof(MetaTag.MetaTitle)).AsString(400).Nullable()
             .WithColumn(nameof(MetaTag.MetaKeywords)).AsString(400).Nullable()
-            .WithColumn(nameof(MetaTag.MetaDescription)).AsString(100).Nullable()
+            .WithColumn(nameof(MetaTag.MetaDescription)).AsString(int.MaxValue).Nullable()
             .WithColumn(nameof(MetaTag.AdminComment)).AsString(100).Nullable();
     }
 

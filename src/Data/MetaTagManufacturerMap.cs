@@ -11,7 +11,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Data
     {
         public override void Configure(EntityTypeBuilder<MetaTagManufacturer> builder)
         {
-            builder.ToTable(FoxMetaTagDefaults.MetaTagManufacturerTableName, FoxMetaTagDefaults.MetaTagManufacturerTableName);
+            builder.ToTable(FoxMetaTagDefaults.MetaTagManufacturerTableName, DataSettingsManager.SchemaName);
             builder.HasKey(metaTagCategory => metaTagCategory.Id);
 
             builder.Property(metaTagCategory => metaTagCategory.MetaTagId);

@@ -11,7 +11,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Data
     {
         public override void Configure(EntityTypeBuilder<MetaTag> builder)
         {
-            builder.ToTable(FoxMetaTagDefaults.MetaTagTableName, FoxMetaTagDefaults.MetaTagTableName);
+            builder.ToTable(FoxMetaTagDefaults.MetaTagTableName, DataSettingsManager.SchemaName);
             builder.HasKey(fm => fm.Id);
 
             builder.Property(fm => fm.MetaKeywords).HasMaxLength(400);

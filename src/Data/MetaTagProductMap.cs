@@ -11,7 +11,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Data
     {
         public override void Configure(EntityTypeBuilder<MetaTagProduct> builder)
         {
-            builder.ToTable(FoxMetaTagDefaults.MetaTagProductTableName, FoxMetaTagDefaults.MetaTagProductTableName);
+            builder.ToTable(FoxMetaTagDefaults.MetaTagProductTableName, DataSettingsManager.SchemaName);
             builder.HasKey(metaTagProduct => metaTagProduct.Id);
 
             builder.Property(metaTagProduct => metaTagProduct.MetaTagId);

@@ -884,7 +884,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                 break;
                                             case 2:
                                                 //Condition type: Specification attribute [2]
-                                                bConditionValue = false;
+                                                bConditionValue = metaTagCondition.ConditionOperatorId == 1;
                                                 var specAttributes = await _specificationAttributeService.GetProductSpecificationAttributesAsync(product.Id);
 
                                                 //Условия выполняются не только по цепочке И, но и по цепочке ИЛИ, поэтому ищем хоть 
@@ -896,9 +896,9 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                         bConditionValue = true;
                                                         break;
                                                     }
-                                                    if (metaTagCondition.ConditionOperatorId == 1 && !equal)
+                                                    if (metaTagCondition.ConditionOperatorId == 1 && equal)
                                                     {
-                                                        bConditionValue = true;
+                                                        bConditionValue = false;
                                                         break;
                                                     }
                                                 }

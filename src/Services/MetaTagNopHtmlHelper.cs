@@ -144,17 +144,16 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
             || metaTagType.Value == MetaTagType.ArticleTopPage || metaTagType.Value == MetaTagType.ProductTagPage
             || metaTagType.Value == MetaTagType.BlogPostTagPage)
         {
-            //if pagenumber= exists we are on the second page onwards
+            //a pagenumber= above 1 means we are on the second page onwards
             if ((_webHelper.GetThisPageUrl(true) ?? "").ToLower().Contains("pagenumber="))
             {
-                secondpage = true;
-
                 try
                 {
                     _pageNo = _webHelper.QueryString<int>("pagenumber");
                 }
                 catch { }
                 
+                secondpage = _pageNo > 1;
             }
 
 
@@ -292,11 +291,15 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
                     }
                 }
 
-                return (MetaTagType.Custom, controller, action, entityId, custompageslug);
+                if (!controller.Equals("Catalog", StringComparison.InvariantCultureIgnoreCase))
+                {
+                    return (MetaTagType.Custom, controller, action, entityId, custompageslug);
+                }
             }
 
             // catalog Category / Manufacturer / Vendor / Search Page
-            if (controller.Equals("Category", StringComparison.InvariantCultureIgnoreCase) ||
+            if (controller.Equals("Catalog", StringComparison.InvariantCultureIgnoreCase) ||
+                controller.Equals("Category", StringComparison.InvariantCultureIgnoreCase) ||
                 controller.Equals("Manufacturer", StringComparison.InvariantCultureIgnoreCase))
             {
                 //catalog Category
@@ -547,8 +550,8 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
 
         if (replacedValue.Contains("%store.name%"))
         {
-            var store = await base.GenerateMetaDescriptionAsync(part);
-            var storename = System.Net.WebUtility.HtmlDecode(GetHtmlContentAsString(store));
+            var store = await _storeContext.GetCurrentStoreAsync();
+            var storename = await _localizationService.Value.GetLocalizedAsync(store, x => x.Name, (await _workContext.GetWorkingLanguageAsync()).Id);
 
             replacedValue = replacedValue.Replace("%store.name%", storename);
         }
@@ -616,8 +619,8 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
 
         if (replacedValue.Contains("%store.name%"))
         {
-            var store = await base.GenerateMetaKeywordsAsync(part);
-            var storename = System.Net.WebUtility.HtmlDecode(GetHtmlContentAsString(store));
+            var store = await _storeContext.GetCurrentStoreAsync();
+            var storename = await _localizationService.Value.GetLocalizedAsync(store, x => x.Name, (await _workContext.GetWorkingLanguageAsync()).Id);
 
             replacedValue = replacedValue.Replace("%store.name%", storename);
         }

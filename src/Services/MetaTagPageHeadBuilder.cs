@@ -324,7 +324,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 			if (metaTagValue.Contains("% Title %"))
 				metaTagValue = metaTagValue.Replace("% Title %", base.GenerateTitle(addDefaultTitle));
 			if (metaTagValue.Contains("% Store name %"))
-				metaTagValue = metaTagValue.Replace("% Store name %", this.secodnPageNumber.ToString());
+				metaTagValue = metaTagValue.Replace("% Store name %", (await _storeContext.GetCurrentStoreAsync()).Name);
 			if (metaTagValue.Contains("% MetaDescription %"))
 				metaTagValue = metaTagValue.Replace("% MetaDescription %", "");
 
@@ -379,7 +379,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 			if (metaTagValue.Contains("% Title %"))
 				metaTagValue = metaTagValue.Replace("% Title %", this.GenerateTitle(true));
 			if (metaTagValue.Contains("% Store name %"))
-				metaTagValue = metaTagValue.Replace("% Store name %", this.secodnPageNumber.ToString());
+				metaTagValue = metaTagValue.Replace("% Store name %", (await _storeContext.GetCurrentStoreAsync()).Name);
 
 			if (String.IsNullOrWhiteSpace(metaTagValue))
 			{
@@ -437,7 +437,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 			if (metaTagValue.Contains("% Title %"))
 				metaTagValue = metaTagValue.Replace("% Title %", this.GenerateTitle(true));
 			if (metaTagValue.Contains("% Store name %"))
-				metaTagValue = metaTagValue.Replace("% Store name %", this.secodnPageNumber.ToString());
+				metaTagValue = metaTagValue.Replace("% Store name %", (await _storeContext.GetCurrentStoreAsync()).Name);
 
 			if (String.IsNullOrWhiteSpace(metaTagValue))
 			{
@@ -478,12 +478,12 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 				{
 					if ((_webHelper.GetThisPageUrl(true)??"").ToLower().Contains(pg))
 					{
-						secodnPage = true;
 						try
 						{
 							secodnPageNumber = _webHelper.QueryString<int>(pg);
 						}
 						catch{ }
+						secodnPage = secodnPageNumber > 1;
 
 					}
 				}

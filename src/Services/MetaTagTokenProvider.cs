@@ -65,11 +65,11 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             if (value.Contains("%StoreName%"))
                 value = value.Replace("%StoreName%", await _localizationService.GetLocalizedAsync(store, x => x.Name, languageId));
             if (value.Contains("%DefaultMetaTitle%"))
-                value = value.Replace("%DefaultMetaTitle%", await _localizationService.GetLocalizedAsync(store, x => x.DefaultTitle));
+                value = value.Replace("%DefaultMetaTitle%", await _localizationService.GetLocalizedAsync(store, x => x.DefaultTitle, languageId));
             if (value.Contains("%DefaultMetaDescription%"))
-                value = value.Replace("%DefaultMetaDescription%", await _localizationService.GetLocalizedAsync(store, x => x.DefaultMetaDescription));
+                value = value.Replace("%DefaultMetaDescription%", await _localizationService.GetLocalizedAsync(store, x => x.DefaultMetaDescription, languageId));
             if (value.Contains("%DefaultMetaKeywords%"))
-                value = value.Replace("%DefaultMetaKeywords%", await _localizationService.GetLocalizedAsync(store, x => x.DefaultMetaKeywords));
+                value = value.Replace("%DefaultMetaKeywords%", await _localizationService.GetLocalizedAsync(store, x => x.DefaultMetaKeywords, languageId));
 
             return value;
         }
@@ -393,7 +393,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                     {
                         var monthName = string.Empty;
                         int monthNumber = 0;
-                        if (Int32.TryParse(month, out monthNumber))
+                        if (Int32.TryParse(month, out monthNumber) && monthNumber >= 1 && monthNumber <= 12)
                         {
                             monthName = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetAbbreviatedMonthName(monthNumber);
                         }
@@ -429,10 +429,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                 "%StoreName%",
                 "%DefaultMetaTitle%",
                 "%DefaultMetaDescription%",
-                "%DefaultMetaKeywords%",
-                "%ProductName%",
-                "%ZENDATRAMetaTitle%",
-                "%ZENDATRAMetaKeywords%"
+                "%DefaultMetaKeywords%"
             };
 
             if (new[] { MetaTagType.Category, MetaTagType.Manufacturer, MetaTagType.Vendor,
@@ -442,7 +439,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                 list.Add("%page.no%");
             }
 
-            if (new[] { MetaTagType.Product, MetaTagType.Category, MetaTagType.Manufacturer, MetaTagType.Vendor, MetaTagType.NewsOnePage, MetaTagType.BlogsOnePage }.Contains(metaTagType))
+            if (new[] { MetaTagType.Product, MetaTagType.ProductReviewPage, MetaTagType.Category, MetaTagType.Manufacturer, MetaTagType.Vendor, MetaTagType.NewsOnePage, MetaTagType.BlogsOnePage }.Contains(metaTagType))
             {
                 list.Add("%ProductName%");
                 list.Add("%ZENDATRAMetaTitle%");

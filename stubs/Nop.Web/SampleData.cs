@@ -58,6 +58,8 @@ public static class SampleData
         var screen = await AddAsync(services, new SpecificationAttribute { Name = "Screen size", DisplayOrder = 1 });
         var screen14 = await AddAsync(services, new SpecificationAttributeOption { SpecificationAttributeId = screen.Id, Name = "14 inch", DisplayOrder = 1 });
         await AddAsync(services, new SpecificationAttributeOption { SpecificationAttributeId = screen.Id, Name = "17 inch", DisplayOrder = 2 });
+        var color = await AddAsync(services, new SpecificationAttribute { Name = "Color", DisplayOrder = 2 });
+        var silver = await AddAsync(services, new SpecificationAttributeOption { SpecificationAttributeId = color.Id, Name = "Silver", DisplayOrder = 1 });
         var laptopTag = await AddAsync(services, new ProductTag { Name = "laptop" });
         var saleTag = await AddAsync(services, new ProductTag { Name = "sale" });
 
@@ -85,6 +87,7 @@ public static class SampleData
         await AddAsync(services, new TierPrice { ProductId = notebook.Id, Quantity = 1, Price = 850m });
         await AddAsync(services, new TierPrice { ProductId = notebook.Id, Quantity = 5, Price = 800m });
         await AddAsync(services, new ProductSpecificationAttribute { ProductId = notebook.Id, SpecificationAttributeOptionId = screen14.Id });
+        await AddAsync(services, new ProductSpecificationAttribute { ProductId = notebook.Id, SpecificationAttributeOptionId = silver.Id });
         await AddAsync(services, new ProductProductTagMapping { ProductId = notebook.Id, ProductTagId = laptopTag.Id });
         await AddAsync(services, new ProductProductTagMapping { ProductId = notebook.Id, ProductTagId = saleTag.Id });
 

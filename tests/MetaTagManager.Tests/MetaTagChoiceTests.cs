@@ -6,8 +6,8 @@ using Xunit;
 namespace MetaTagManager.Tests;
 
 /// <summary>Which meta tag MetaTagManagerService.GetMetaTagByPageAsync chooses for a page, on the sample catalog:
-/// product 1 (Notebooks under Computers, Contoso, price 900, old price 1000, tier price 850, 12 in stock, free shipping, 10 days old, "14 inch"),
-/// product 2 (Desktops under Computers, Fabrikam, pre-order), product 3 (Apparel, no manufacturer)</summary>
+/// product 1 (Notebooks under Computers, Contoso, price 900, old price 1000, tier price 850, 12 in stock, free shipping, 10 days old, "14 inch", "Silver"),
+/// product 2 (Desktops under Computers, Fabrikam, pre-order, no specification), product 3 (Apparel, no manufacturer)</summary>
 public class MetaTagChoiceTests : ShopTest
 {
     private Task<MetaTag> ChooseAsync(MetaTagType type, int entityId = 0, bool secondPage = false, string controller = "Home", string action = "Index") =>
@@ -85,7 +85,7 @@ public class MetaTagChoiceTests : ShopTest
         Assert.Null(await ChooseAsync(MetaTagType.Custom, controller: "Checkout", action: "Cart"));
     }
 
-    /// <summary>One condition on a product tag; whether product 1 matches it</summary>
+    /// <summary>One condition on a product tag; whether the product (product 1 if not given) matches it</summary>
     [Theory]
     [InlineData(1, 1, 0, 2, true)] //category is Notebooks
     [InlineData(1, 1, 1, 2, false)] //category is not Notebooks
@@ -107,7 +107,8 @@ public class MetaTagChoiceTests : ShopTest
     [InlineData(1, 10, 5, 10, true)] //discount of at least 10 percent
     [InlineData(2, 1, 0, 1, true)] //specification "14 inch"
     [InlineData(2, 1, 1, 1, false)] //specification other than "14 inch"
-    public async Task ConditionsDecideForProducts(int type, int property, int conditionOperator, int value, bool matches)
+    [InlineData(2, 1, 1, 1, true, 2)] //product 2 has no "14 inch"
+    public async Task ConditionsDecideForProducts(int type, int property, int conditionOperator, int value, bool matches, int productId = 1)
     {
         var tag = await AddTagAsync(MetaTagType.Product, "conditional");
         await Service.InsertMetaTagConditionAsync(new MetaTagCondition
@@ -115,6 +116,6 @@ public class MetaTagChoiceTests : ShopTest
             MetaTagId = tag.Id, ConditionTypeId = type, ConditionPropertyId = property, ConditionOperatorId = conditionOperator, ConditionValueId = value
         });
 
-        Assert.Equal(matches ? tag.Id : null, (await ChooseAsync(MetaTagType.Product, 1))?.Id);
+        Assert.Equal(matches ? tag.Id : null, (await ChooseAsync(MetaTagType.Product, productId))?.Id);
     }
 }

@@ -25,9 +25,11 @@ public class StorefrontTests : ShopTest
             (MetaTagType.NewProducts, "/Product/NewProducts"), (MetaTagType.ContactUs, "/Common/ContactUs"), (MetaTagType.ArticleOnePage, "/Articles/ArticleDetails/1"),
             (MetaTagType.NewsOnePage, "/News/NewsItem/1"), (MetaTagType.BlogsOnePage, "/Blog/BlogPost/1"), (MetaTagType.ProductTagPage, "/Category/ProductsByTag/1"),
             (MetaTagType.BlogPostTagPage, "/Blog/BlogByTag/news"), (MetaTagType.ProductReviewPage, "/Product/ProductReviews/1"),
-            (MetaTagType.BlogByMonthPage, "/Blog/ByMonth/2026-12"), (MetaTagType.Collection, "/Catalog/Collection/1"), (MetaTagType.Custom, "/ShoppingCart/Cart")
+            (MetaTagType.BlogByMonthPage, "/Blog/ByMonth/2026-12"), (MetaTagType.Collection, "/Catalog/Collection/1"), (MetaTagType.Custom, "/ShoppingCart/Cart"),
+            (MetaTagType.Category, "/Catalog/Category/2"), (MetaTagType.Manufacturer, "/Catalog/Manufacturer/1"), (MetaTagType.Vendor, "/Catalog/Vendor/1"),
+            (MetaTagType.SearchPage, "/Catalog/Search"), (MetaTagType.ProductTagPage, "/Catalog/ProductsByTag/1")
         };
-        foreach (var (type, _) in pages)
+        foreach (var type in pages.Select(p => p.Type).Distinct())
             await AddTagAsync(type, $"{type} page", t => { t.ControllerName = "ShoppingCart"; t.ActionName = "Cart"; });
 
         foreach (var (type, url) in pages)
