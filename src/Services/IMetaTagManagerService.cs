@@ -55,7 +55,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         Task<IList<(int ConditionTypeId, string ConditionTypeName)>> GetConditionTypeAdjustmentsByIdAsync(int conditionTypeId);
         Task<IList<(int ConditionProductId, string ConditionProductName)>> GetConditionProductAdjustmentsByIdAsync(int conditionProductId);
 
-        Task<MetaTag> GetMetaTagByPageAsync( MetaTagType metaTagType, string controller, string action, int entityId = 0, int storeId = 0, bool secodnpage = false);
+        Task<MetaTag> GetMetaTagByPageAsync( MetaTagType metaTagType, string controller, string action, int entityId = 0, int storeId = 0, bool secondPage = false);
 
     }
 }

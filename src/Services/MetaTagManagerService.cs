@@ -384,13 +384,13 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             string action,
             int entityId = 0, 
             int storeId = 0,
-            bool secodnpage = false)
+            bool secondPage = false)
         {
             StringBuilder sb = new StringBuilder();
 
             if (_logMode)
             {
-                sb.AppendLine($"Start Get Metatag for type {metaTagType}, controller = {controller}, action = {action}, entity={entityId} Store = {storeId}, secondPage = {secodnpage}");
+                sb.AppendLine($"Start Get Metatag for type {metaTagType}, controller = {controller}, action = {action}, entity={entityId} Store = {storeId}, secondPage = {secondPage}");
             }
 
             Product product = null;
@@ -425,7 +425,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                         metaTagType == MetaTagType.BlogsTopPage || metaTagType == MetaTagType.BlogByMonthPage ||
                         metaTagType == MetaTagType.NewsTopPage || metaTagType == MetaTagType.ArticleTopPage ||
                         metaTagType == MetaTagType.ProductTagPage || metaTagType == MetaTagType.BlogPostTagPage) ||
-                        metaTag.ForSecondPages == secodnpage)
+                        metaTag.ForSecondPages == secondPage)
                     {
                         #region Check metatag
 

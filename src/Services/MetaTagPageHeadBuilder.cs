@@ -51,7 +51,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 		private const string
 
 			pg = "pagenumber";
-		private int secodnPageNumber = 1;
+		private int secondPageNumber = 1;
 		private MetaTagType _currentMetaTagType = MetaTagType.HomePage;
 		private int _currentEntityId = 0;
 		private string queryString = "";
@@ -463,7 +463,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 				var entityId = cMetaTagType.entityId;
 				var queryString = cMetaTagType.queryString;
 
-				var secodnPage = false;
+				var secondPage = false;
 
 				if(currentMetaTagType == MetaTagType.Category
 					||currentMetaTagType == MetaTagType.Vendor
@@ -480,10 +480,10 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 					{
 						try
 						{
-							secodnPageNumber = _webHelper.QueryString<int>(pg);
+							secondPageNumber = _webHelper.QueryString<int>(pg);
 						}
 						catch{ }
-						secodnPage = secodnPageNumber > 1;
+						secondPage = secondPageNumber > 1;
 
 					}
 				}
@@ -494,7 +494,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 																			, (await _workContext.GetWorkingLanguageAsync()).Id
 																			, (await _storeContext.GetCurrentStoreAsync()).Id
 																			, entityId + "|" + queryString
-																			,secodnPage
+																			,secondPage
 																			);
 				if (showDebugInfo) await writeMessageAsync(String.Format("MetaTagManager fillMetaTagForCaching cacheKey [{0}] ", cacheKey));
 
@@ -509,7 +509,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 							action,
 							entityId,
 							(await _storeContext.GetCurrentStoreAsync()).Id,
-							secodnPage);
+							secondPage);
 
 					
 					if (metaTag != null)
