@@ -38,7 +38,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
     private readonly CatalogSettings _catalogSettings;
     private readonly MetaTagManagerSettings _metaTagManagerSettings;
     private readonly ZENDATRALogger _logger;
-    private bool _debuggingnEnabled;
+    private bool _debuggingEnabled;
     #endregion
 
     #region Ctor
@@ -63,15 +63,15 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
         _metaTagTokenProvider = metaTagTokenProvider;
         _catalogSettings = catalogSettings;
         _metaTagManagerSettings = metaTagManagerSettings;
-        _debuggingnEnabled = _metaTagManagerSettings.showDebugInfo;
-        _logger = new ZENDATRALogger(_debuggingnEnabled);
+        _debuggingEnabled = _metaTagManagerSettings.showDebugInfo;
+        _logger = new ZENDATRALogger(_debuggingEnabled);
     }
     #endregion
 
     #region Debugging
     private async Task Log(string message)
     {
-        if (_debuggingnEnabled)
+        if (_debuggingEnabled)
             await _logger.LogMessageAsync(message);
     }
     #endregion

@@ -35,7 +35,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         private readonly IStaticCacheManager _staticCacheManager;
         private readonly ILogger _ilogger;
         private readonly MetaTagManagerSettings _metaTagManagerSettings;
-        private readonly ZENDATRALogger _fnslogger;
+        private readonly ZENDATRALogger _zendatraLogger;
         private bool _logMode;
 
         #endregion
@@ -72,7 +72,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             _ilogger = logger;
             _metaTagManagerSettings = metaTagManagerSettings;
             _logMode = _metaTagManagerSettings.showDebugInfo;
-            _fnslogger = new ZENDATRALogger(_logMode);
+            _zendatraLogger = new ZENDATRALogger(_logMode);
         }
 
         #endregion
@@ -82,7 +82,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         private async Task LogMessageAsync(string message)
         {
             if (!_logMode) return;
-            await _fnslogger.LogMessageAsync(message);
+            await _zendatraLogger.LogMessageAsync(message);
         }
 
         #endregion

@@ -92,7 +92,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
     #region Utilities
 
  
-    private async Task FNSlog(string message)
+    private async Task LogMessageAsync(string message)
     {
         if(_debugmode)
             await _ZENDATRALogger.LogMessageAsync(message);
@@ -170,7 +170,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
         #region Debug Info
         if (_debugmode)
         {
-            await FNSlog($"MetaTagNopHtmlHelper:{cacheKey}");
+            await LogMessageAsync($"MetaTagNopHtmlHelper:{cacheKey}");
         }
         #endregion
 
@@ -189,7 +189,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
                 #region Debug Info
                 if (_debugmode)
                 {
-                    await FNSlog($"MetaTagNopHtmlHelper:Meta Tag:{metaTag.Id}:{metaTag.MetaTitle}:{metaTag.MetaDescription}:{metaTag.MetaKeywords}");
+                    await LogMessageAsync($"MetaTagNopHtmlHelper:Meta Tag:{metaTag.Id}:{metaTag.MetaTitle}:{metaTag.MetaDescription}:{metaTag.MetaKeywords}");
                 }
                 #endregion
 
@@ -205,7 +205,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
                 #region Debug Info
                 if (_debugmode)
                 {
-                    await FNSlog($"MetaTagNopHtmlHelper:Meta Tag Data:{metaTagForCaching.Id}:{metaTagForCaching.MetaTitle}:{metaTagForCaching.MetaDescription}:{metaTagForCaching.MetaKeywords}");
+                    await LogMessageAsync($"MetaTagNopHtmlHelper:Meta Tag Data:{metaTagForCaching.Id}:{metaTagForCaching.MetaTitle}:{metaTagForCaching.MetaDescription}:{metaTagForCaching.MetaKeywords}");
                 }
                 #endregion
             }
@@ -214,7 +214,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
                 #region Debug Info
                 if (_debugmode)
                 {
-                    await FNSlog($"MetaTagNopHtmlHelper:No Meta Tag found for this page");
+                    await LogMessageAsync($"MetaTagNopHtmlHelper:No Meta Tag found for this page");
                 }
                 #endregion
             }
@@ -447,7 +447,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
             //log any error
             if (_debugmode)
             {
-                await FNSlog("MetaTagNopHtmlHelper:" + ex.Message);
+                await LogMessageAsync("MetaTagNopHtmlHelper:" + ex.Message);
                 
             }
         }
@@ -478,7 +478,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
         #region Debug Info
         if (_debugmode)
         {
-            await FNSlog($"GenerateTitleAsync:{_metaTagForCaching.Id}");
+            await LogMessageAsync($"GenerateTitleAsync:{_metaTagForCaching.Id}");
         }
         #endregion
 
@@ -540,7 +540,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
         #region Debug Info
         if (_debugmode)
         {
-            await FNSlog($"GenerateMetaDescriptionAsync:{_metaTagForCaching.Id}");
+            await LogMessageAsync($"GenerateMetaDescriptionAsync:{_metaTagForCaching.Id}");
         }
         #endregion
 
@@ -609,7 +609,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
         #region Debug Info
         if (_debugmode)
         {
-            await FNSlog($"GenerateMetaKeywordsAsync:{_metaTagForCaching.Id}");
+            await LogMessageAsync($"GenerateMetaKeywordsAsync:{_metaTagForCaching.Id}");
         }
         #endregion
 
