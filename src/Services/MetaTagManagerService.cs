@@ -22,7 +22,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         #region Fields
 
         private readonly IRepository<MetaTag> _metaTagMapRepository;
-        private readonly IRepository<MetaTagProduct> _metaTagProductmaprepository;
+        private readonly IRepository<MetaTagProduct> _metaTagProductMapRepository;
         private readonly IRepository<MetaTagCategory> _metaTagCategoryMapRepository;
         private readonly IRepository<MetaTagManufacturer> _metaTagManufacturerMapRepository;
         private readonly IRepository<MetaTagCondition> _metaTagConditionMapRepository;
@@ -43,7 +43,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
         #region Ctor
 
         public MetaTagManagerService(IRepository<MetaTag> metaTagMapRepository,
-            IRepository<MetaTagProduct> metaTagProductmaprepository,
+            IRepository<MetaTagProduct> metaTagProductMapRepository,
             IRepository<MetaTagCategory> metaTagCategoryMapRepository,
             IRepository<MetaTagManufacturer> metaTagManufacturerMapRepository,
             IRepository<MetaTagCondition> metaTagConditionMapRepository,
@@ -58,7 +58,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             MetaTagManagerSettings metaTagManagerSettings)
         {
             _metaTagMapRepository = metaTagMapRepository;
-            _metaTagProductmaprepository = metaTagProductmaprepository;
+            _metaTagProductMapRepository = metaTagProductMapRepository;
             _metaTagCategoryMapRepository = metaTagCategoryMapRepository;
             _metaTagManufacturerMapRepository = metaTagManufacturerMapRepository;
             _metaTagConditionMapRepository = metaTagConditionMapRepository;
@@ -109,7 +109,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 
             if (productId > 0)
             {
-                var popupWindowProductQuery = _metaTagProductmaprepository.Table.Where(pm => pm.ProductId == productId);
+                var popupWindowProductQuery = _metaTagProductMapRepository.Table.Where(pm => pm.ProductId == productId);
                 query = from m in query
                         where popupWindowProductQuery.Any(pm => pm.MetaTagId == m.Id)
                         select m;
@@ -174,7 +174,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 
         public virtual async Task<IPagedList<MetaTagProduct>> GetMetaTagProductsByMetaTagIdAsync(int metaTagId, int pageIndex, int pageSize)
         {
-            return await _metaTagProductmaprepository.GetAllPagedAsync(query => query.Where(pm => pm.MetaTagId == metaTagId), pageIndex, pageSize);
+            return await _metaTagProductMapRepository.GetAllPagedAsync(query => query.Where(pm => pm.MetaTagId == metaTagId), pageIndex, pageSize);
         }
 
         public virtual async Task<MetaTagProduct> GetMetaTagProductByIdAsync(int metaTagProductId)
@@ -182,7 +182,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             if (metaTagProductId == 0)
                 return null;
 
-            return await _metaTagProductmaprepository.GetByIdAsync(metaTagProductId);
+            return await _metaTagProductMapRepository.GetByIdAsync(metaTagProductId);
         }
 
         public virtual async Task DeleteMetaTagProductAsync(MetaTagProduct metaTagProduct)
@@ -190,7 +190,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             if (metaTagProduct == null)
                 throw new ArgumentNullException(nameof(metaTagProduct));
 
-            await _metaTagProductmaprepository.DeleteAsync(metaTagProduct);
+            await _metaTagProductMapRepository.DeleteAsync(metaTagProduct);
         }
 
         public virtual async Task InsertMetaTagProductAsync(MetaTagProduct metaTagProduct)
@@ -198,7 +198,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
             if (metaTagProduct == null)
                 throw new ArgumentNullException(nameof(metaTagProduct));
 
-            await _metaTagProductmaprepository.InsertAsync(metaTagProduct);
+            await _metaTagProductMapRepository.InsertAsync(metaTagProduct);
         }
 
         #endregion
@@ -502,7 +502,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                      ModelCacheEventConsumer.MetaTag_Products_CacheKey, metaTag.Id);
 
                                 var metaTagProducts = await _staticCacheManager.GetAsync(productCk,
-                                    async () => await _metaTagProductmaprepository.Table.Where(mp => mp.MetaTagId == metaTag.Id).ToListAsync());
+                                    async () => await _metaTagProductMapRepository.Table.Where(mp => mp.MetaTagId == metaTag.Id).ToListAsync());
 
                                 if (metaTagProducts.Any(c => c.ProductId == entityId))
                                 {
