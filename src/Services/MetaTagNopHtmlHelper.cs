@@ -46,7 +46,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
     private int _entityId = 0;
     private int _pageNo = 1;
     private MetaTagType _metaTagType = MetaTagType.HomePage;
-    private string _title = "";
+    private string _customPageSlug = "";
     
     #endregion
 
@@ -222,7 +222,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
             return metaTagForCaching;
         });
         _entityId = entityId;
-        _title = custompageslug;
+        _customPageSlug = custompageslug;
         _metaTagType = metaTagType.Value;
         _metaTagForCaching = result;
     }
@@ -484,7 +484,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
 
         var metaTagTokenProvider = EngineContext.Current.Resolve<IMetaTagTokenProvider>();
 
-        var replacedValue = await metaTagTokenProvider.ReplaceTokensAsync(_metaTagType, _metaTagForCaching.MetaTitle, _entityId, _title, (await _workContext.GetWorkingLanguageAsync()).Id);
+        var replacedValue = await metaTagTokenProvider.ReplaceTokensAsync(_metaTagType, _metaTagForCaching.MetaTitle, _entityId, _customPageSlug, (await _workContext.GetWorkingLanguageAsync()).Id);
 
         if (replacedValue.Contains("%store.name%") || replacedValue.Contains("%Store.Name%"))
         {
@@ -546,7 +546,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
 
         var metaTagTokenProvider = EngineContext.Current.Resolve<IMetaTagTokenProvider>();
 
-        var replacedValue = await metaTagTokenProvider.ReplaceTokensAsync(_metaTagType, _metaTagForCaching.MetaDescription, _entityId, _title, (await _workContext.GetWorkingLanguageAsync()).Id);
+        var replacedValue = await metaTagTokenProvider.ReplaceTokensAsync(_metaTagType, _metaTagForCaching.MetaDescription, _entityId, _customPageSlug, (await _workContext.GetWorkingLanguageAsync()).Id);
 
         if (replacedValue.Contains("%store.name%"))
         {
@@ -615,7 +615,7 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
 
         var metaTagTokenProvider = EngineContext.Current.Resolve<IMetaTagTokenProvider>();
 
-        var replacedValue = await metaTagTokenProvider.ReplaceTokensAsync(_metaTagType, _metaTagForCaching.MetaKeywords, _entityId, _title, (await _workContext.GetWorkingLanguageAsync()).Id);
+        var replacedValue = await metaTagTokenProvider.ReplaceTokensAsync(_metaTagType, _metaTagForCaching.MetaKeywords, _entityId, _customPageSlug, (await _workContext.GetWorkingLanguageAsync()).Id);
 
         if (replacedValue.Contains("%store.name%"))
         {
