@@ -357,11 +357,11 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
                     ConditionValue = string.IsNullOrWhiteSpace(x.ConditionValue) ? x.ConditionValueId.ToString() : x.ConditionValue
                 };
 
-                if (conditionModel.ConditionTypeId == 1)
+                if (conditionModel.ConditionTypeId == (int)ConditionTypeAdjustment.Product)
                 {
                     conditionModel.ConditionProperty = await _localizationService.GetLocalizedEnumAsync((ConditionProductAdjustment)x.ConditionPropertyId);
 
-                    if (conditionModel.ConditionPropertyId == 1) //category
+                    if (conditionModel.ConditionPropertyId == (int)ConditionProductAdjustment.Category)
                     {
                         var category = await _categoryService.GetCategoryByIdAsync(conditionModel.ConditionValueId);
                         if (category != null)
@@ -369,7 +369,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
                             conditionModel.ConditionValue = category.Name;
                         }
                     }
-                    if (conditionModel.ConditionPropertyId == 2) //manufacturer
+                    if (conditionModel.ConditionPropertyId == (int)ConditionProductAdjustment.Manufacturer)
                     {
                         var manufacturer = await _manufacturerService.GetManufacturerByIdAsync(conditionModel.ConditionValueId);
                         if (manufacturer != null)
@@ -379,7 +379,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
                     }
                 }
 
-                if (conditionModel.ConditionTypeId == 2) //specificationAttribute
+                if (conditionModel.ConditionTypeId == (int)ConditionTypeAdjustment.ProductSpecification)
                 {
                     conditionModel.ConditionProperty = specificationAttributes.Where(p => p.Id == conditionModel.ConditionPropertyId).Select(p => p.Name).FirstOrDefault();
                     var specificationAttributeOption = await _specificationAttributeService.GetSpecificationAttributeOptionByIdAsync(conditionModel.ConditionValueId);
@@ -427,7 +427,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
             Selected = x.ConditionTypeId == model.ConditionTypeId
         }).ToList();
 
-        if (model.ConditionTypeId == 1) //product
+        if (model.ConditionTypeId == (int)ConditionTypeAdjustment.Product)
         {
             //prepare available product condition properties
             model.AvailableConditionProperties = (await _metaTagManagerService.GetConditionProductAdjustmentsByIdAsync(model.ConditionPropertyId)).Select(x => new SelectListItem
@@ -437,7 +437,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
                 Selected = x.ConditionProductId == model.ConditionPropertyId
             }).ToList();
         }
-        if (model.ConditionTypeId == 2) //specification attribute options
+        if (model.ConditionTypeId == (int)ConditionTypeAdjustment.ProductSpecification)
         {
             //prepare available specification attributes
             var specificationAttributes = await _specificationAttributeService.GetSpecificationAttributesAsync(0, int.MaxValue);
@@ -456,23 +456,23 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
 
         var availableConditionOperators = new List<ConditionOperatorAdjustment>();
 
-        if (model.ConditionTypeId == 1) //product
+        if (model.ConditionTypeId == (int)ConditionTypeAdjustment.Product)
         {
             switch (model.ConditionPropertyId)
             {
-                case 1: //category
-                case 2: //manufacturer
-                case 5: //pre-order
-                case 6: //free shipping
-                case 7: //has special price
-                case 9: //has old price
+                case (int)ConditionProductAdjustment.Category:
+                case (int)ConditionProductAdjustment.Manufacturer:
+                case (int)ConditionProductAdjustment.PreOrder:
+                case (int)ConditionProductAdjustment.FreeShipping:
+                case (int)ConditionProductAdjustment.HasSpecialPrice:
+                case (int)ConditionProductAdjustment.HasOldPrice:
                     availableConditionOperators.Add(ConditionOperatorAdjustment.EqualTo);
                     availableConditionOperators.Add(ConditionOperatorAdjustment.NotEqualTo);
                     break;
-                case 3: //price
-                case 4: //quantity
-                case 8: //product age in days
-                case 10: //discount
+                case (int)ConditionProductAdjustment.Price:
+                case (int)ConditionProductAdjustment.Quantity:
+                case (int)ConditionProductAdjustment.ProductAgeDays:
+                case (int)ConditionProductAdjustment.HasDiscount:
                     availableConditionOperators.Add(ConditionOperatorAdjustment.EqualTo);
                     availableConditionOperators.Add(ConditionOperatorAdjustment.NotEqualTo);
                     availableConditionOperators.Add(ConditionOperatorAdjustment.LessThan);
@@ -482,7 +482,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
                     break;
             }
         }
-        if (model.ConditionTypeId == 2) //specification attribute options
+        if (model.ConditionTypeId == (int)ConditionTypeAdjustment.ProductSpecification)
         {
                 availableConditionOperators.Add(ConditionOperatorAdjustment.EqualTo);
                 availableConditionOperators.Add(ConditionOperatorAdjustment.NotEqualTo);
@@ -500,11 +500,11 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
         }
 
         //prepare condition value
-        if (model.ConditionTypeId == 1) //product
+        if (model.ConditionTypeId == (int)ConditionTypeAdjustment.Product)
         {
             switch (model.ConditionPropertyId)
             {
-                case 1: //category
+                case (int)ConditionProductAdjustment.Category:
                     var categories = await _categoryService.GetAllCategoriesAsync(0, true);
 
                     foreach (var category in categories)
@@ -519,7 +519,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
 
                     model.ConditionValueComboBox = true;
                     break;
-                case 2: //manufacturer
+                case (int)ConditionProductAdjustment.Manufacturer:
                     var manufacturers = await _manufacturerService.GetAllManufacturersAsync(showHidden: true);
 
                     foreach (var manufacturer in manufacturers)
@@ -534,10 +534,10 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
 
                     model.ConditionValueComboBox = true;
                     break;
-                case 5: //pre-order
-                case 6: //free shipping
-                case 7: //has special price
-                case 9: //has old price
+                case (int)ConditionProductAdjustment.PreOrder:
+                case (int)ConditionProductAdjustment.FreeShipping:
+                case (int)ConditionProductAdjustment.HasSpecialPrice:
+                case (int)ConditionProductAdjustment.HasOldPrice:
                     model.AvailableConditionValues.Add(new SelectListItem
                     {
                         Text = "True",
@@ -558,7 +558,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
             }
         }
 
-        if (model.ConditionTypeId == 2) //specification attribute options
+        if (model.ConditionTypeId == (int)ConditionTypeAdjustment.ProductSpecification)
         {
             var specificationAttributeOptions = await _specificationAttributeService.GetSpecificationAttributeOptionsBySpecificationAttributeAsync(model.ConditionPropertyId);
 

@@ -1,4 +1,5 @@
 using FluentValidation;
+using MelveVo.Plugin.Misc.MetaTagManager.Domain;
 using MelveVo.Plugin.Misc.MetaTagManager.Models;
 using Nop.Services.Localization;
 using Nop.Web.Framework.Validators;
@@ -20,7 +21,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Validators
         {
             RuleFor(x => x).Custom((x, context) =>
             {
-                if (x.MetaTagTypeId == 9999)
+                if (x.MetaTagTypeId == (int)MetaTagType.Custom)
                 {
                     //controllername required
                     if (string.IsNullOrWhiteSpace(x.ControllerName))
