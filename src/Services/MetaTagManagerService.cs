@@ -614,18 +614,18 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                         }
 
                                         var bConditionValue = false;
-                                        switch (metaTagCondition.ConditionTypeId)
+                                        switch (metaTagCondition.ConditionType)
                                         {
                                             //Condition type: Property [1]
-                                            case 1:
-                                                switch (metaTagCondition.ConditionPropertyId)
+                                            case ConditionTypeAdjustment.Product:
+                                                switch ((ConditionProductAdjustment)metaTagCondition.ConditionPropertyId)
                                                 {
-                                                    case 1:
+                                                    case ConditionProductAdjustment.Category:
                                                         //Category [1]
                                                         //-----------
                                                         if (metaTagCondition.ConditionValueId > 0)
                                                         {
-                                                            if (metaTagCondition.ConditionOperatorId == 0)
+                                                            if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                             {
                                                                 if ((await _categoryService.GetProductCategoriesByProductIdAsync(entityId))
                                                                     .FirstOrDefault(c => c.CategoryId == metaTagCondition.ConditionValueId) == null)
@@ -635,7 +635,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                                 }
                                                             }
 
-                                                            if (metaTagCondition.ConditionOperatorId == 1)
+                                                            if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                             {
                                                                 if ((await _categoryService.GetProductCategoriesByProductIdAsync(entityId))
                                                                     .FirstOrDefault(c => c.CategoryId ==
@@ -647,12 +647,12 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
                                                         break;
-                                                    case 2:
-                                                        //Vendor [2]
+                                                    case ConditionProductAdjustment.Manufacturer:
+                                                        //Manufacturer [2]
                                                         //-----------
                                                         if (metaTagCondition.ConditionValueId > 0)
                                                         {
-                                                            if (metaTagCondition.ConditionOperatorId == 0)
+                                                            if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                             {
                                                                 if ((await _manufacturerService.GetProductManufacturersByProductIdAsync(entityId))
                                                                     .FirstOrDefault(c => c.ManufacturerId == metaTagCondition.ConditionValueId) == null)
@@ -662,7 +662,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                                 }
                                                             }
 
-                                                            if (metaTagCondition.ConditionOperatorId == 1)
+                                                            if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                             {
                                                                 if ((await _manufacturerService.GetProductManufacturersByProductIdAsync(entityId))
                                                                     .FirstOrDefault(c => c.ManufacturerId ==
@@ -674,7 +674,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
                                                         break;
-                                                    case 6:
+                                                    case ConditionProductAdjustment.FreeShipping:
                                                         //isFreeShipping [6]
                                                         //-----------
                                                         var isFreeShipping = false;
@@ -683,7 +683,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             isFreeShipping = true;
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 0)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                         {
                                                             if (product.IsFreeShipping != isFreeShipping)
                                                             {
@@ -692,7 +692,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 1)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                         {
                                                             if (product.IsFreeShipping == isFreeShipping)
                                                             {
@@ -701,7 +701,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
                                                         break;
-                                                    case 7:
+                                                    case ConditionProductAdjustment.HasSpecialPrice:
                                                         //isSpecial [7]
                                                         //-------------
                                                         bConditionValue = false;
@@ -713,7 +713,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                         var specialPrice = await product.GetSpecialPriceAsync();
                                                         var isSpecial = (specialPrice != null && product.Price > specialPrice.Value);
 
-                                                        if (metaTagCondition.ConditionOperatorId == 0)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                         {
                                                             if (isSpecial != bConditionValue)
                                                             {
@@ -722,7 +722,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 1)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                         {
                                                             if (isSpecial == bConditionValue)
                                                             {
@@ -731,7 +731,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
                                                         break;
-                                                    case 9:
+                                                    case ConditionProductAdjustment.HasOldPrice:
                                                         //isDiscont [9]
                                                         //-------------
                                                         var isDiscount = false;
@@ -742,7 +742,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 
                                                         var isDiscont = product.OldPrice > decimal.Zero && product.OldPrice > product.Price;
 
-                                                        if (metaTagCondition.ConditionOperatorId == 0)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                         {
                                                             if (isDiscont != isDiscount)
                                                             {
@@ -751,7 +751,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 1)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                         {
                                                             if (isDiscont == isDiscount)
                                                             {
@@ -760,7 +760,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
                                                         break;
-                                                    case 5:
+                                                    case ConditionProductAdjustment.PreOrder:
                                                         //AvailableForPreOrder [5]
                                                         //------------------
                                                         var availableForPreOrder = false;
@@ -770,7 +770,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             availableForPreOrder = true;
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 0)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                         {
                                                             if (product.AvailableForPreOrder != availableForPreOrder)
                                                             {
@@ -779,7 +779,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 1)
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                         {
                                                             if (product.AvailableForPreOrder == availableForPreOrder)
                                                             {
@@ -788,16 +788,16 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             }
                                                         }
                                                         break;
-                                                    case 3:
+                                                    case ConditionProductAdjustment.Price:
                                                         //Price [3]
                                                         //------------------
-                                                    case 4:
+                                                    case ConditionProductAdjustment.Quantity:
                                                         //QuantityInStock [4]
                                                         //------------------
-                                                    case 8:
+                                                    case ConditionProductAdjustment.ProductAgeDays:
                                                         //CreatedOnUtc [8]
                                                         //------------------
-                                                    case 10:
+                                                    case ConditionProductAdjustment.HasDiscount:
                                                         //CombinationDiscount [10]
                                                         //------------------
                                                         if (product.ProductType != ProductType.SimpleProduct)
@@ -807,20 +807,20 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                         }
 
                                                         decimal? tSource = 0;
-                                                        if (metaTagCondition.ConditionPropertyId == 3)
+                                                        if (metaTagCondition.ConditionPropertyId == (int)ConditionProductAdjustment.Price)
                                                         {
                                                             // цена товара
                                                             tSource = product.Price;
                                                         }
 
-                                                        if (metaTagCondition.ConditionPropertyId == 8)
+                                                        if (metaTagCondition.ConditionPropertyId == (int)ConditionProductAdjustment.ProductAgeDays)
                                                         {
                                                             // количество дней со дня создания
                                                             DateTime created = product.CreatedOnUtc;
                                                             tSource = (int)((DateTime.UtcNow - created).TotalDays);
                                                         }
 
-                                                        if (metaTagCondition.ConditionPropertyId == 4)
+                                                        if (metaTagCondition.ConditionPropertyId == (int)ConditionProductAdjustment.Quantity)
                                                         {
                                                             // общая сумма запасов на складе
                                                             if (product.ManageInventoryMethod != ManageInventoryMethod.ManageStock)
@@ -832,7 +832,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             tSource = await _productService.GetTotalStockQuantityAsync(product);
                                                         }
 
-                                                        if (metaTagCondition.ConditionPropertyId == 10)
+                                                        if (metaTagCondition.ConditionPropertyId == (int)ConditionProductAdjustment.HasDiscount)
                                                         {
                                                             decimal discount = 0;
 
@@ -860,43 +860,43 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                             tSource = discount;
                                                         }
 
-                                                        if (metaTagCondition.ConditionOperatorId == 0 &&
+                                                        if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo &&
                                                             tSource != (decimal)metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
-                                                        else if (metaTagCondition.ConditionOperatorId == 1 &&
+                                                        else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo &&
                                                                     tSource == (decimal)metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
-                                                        else if (metaTagCondition.ConditionOperatorId == 2 &&
+                                                        else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.LessThan &&
                                                                     tSource >= (decimal)metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
-                                                        else if (metaTagCondition.ConditionOperatorId == 3 &&
+                                                        else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.GreaterThan &&
                                                                     tSource <= (decimal)metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
-                                                        else if (metaTagCondition.ConditionOperatorId == 5 &&
+                                                        else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.GreaterThanOrEqualTo &&
                                                                     tSource < (decimal)metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
-                                                        else if (metaTagCondition.ConditionOperatorId == 4 &&
+                                                        else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.LessThanOrEqualTo &&
                                                                     tSource > (decimal)metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
 
                                                         break;
                                                 }
                                                 break;
-                                            case 2:
+                                            case ConditionTypeAdjustment.ProductSpecification:
                                                 //Condition type: Specification attribute [2]
-                                                bConditionValue = metaTagCondition.ConditionOperatorId == 1;
+                                                bConditionValue = metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo;
                                                 var specAttributes = await _specificationAttributeService.GetProductSpecificationAttributesAsync(product.Id);
 
                                                 //Условия выполняются не только по цепочке И, но и по цепочке ИЛИ, поэтому ищем хоть 
                                                 foreach (var productSpecificationAttribute in specAttributes)
                                                 {
                                                     var equal = (productSpecificationAttribute.SpecificationAttributeOptionId == metaTagCondition.ConditionValueId);
-                                                    if (metaTagCondition.ConditionOperatorId == 0 && equal)
+                                                    if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo && equal)
                                                     {
                                                         bConditionValue = true;
                                                         break;
                                                     }
-                                                    if (metaTagCondition.ConditionOperatorId == 1 && equal)
+                                                    if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo && equal)
                                                     {
                                                         bConditionValue = false;
                                                         break;
