@@ -40,7 +40,6 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
 
         private readonly TestDataPlugin _data;
         private readonly ZENDATRALogger _logger;
-        private bool _show_debug;
 
         #endregion Fields
 
@@ -72,8 +71,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
             _storeService = storeService;
 
             _data = new TestDataPlugin();
-            _show_debug = _metaTagManagerSettings.showDebugInfo;
-            _logger = new ZENDATRALogger(_show_debug);
+            _logger = new ZENDATRALogger(_metaTagManagerSettings.showDebugInfo);
         }
 
         #endregion Constructors

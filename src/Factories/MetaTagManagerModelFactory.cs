@@ -288,7 +288,7 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
                     Id = x.Id,
                     MetaTagId = x.MetaTagId,
                     CategoryId = x.CategoryId,
-                    Category = category != null ? await _categoryService.GetFormattedBreadCrumbAsync(await _categoryService.GetCategoryByIdAsync(x.CategoryId)) : "n/a",
+                    Category = category != null ? await _categoryService.GetFormattedBreadCrumbAsync(category) : "n/a",
                     Published = category?.Published ?? false
                 };
             });

@@ -816,8 +816,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                         if (metaTagCondition.ConditionPropertyId == (int)ConditionProductAdjustment.ProductAgeDays)
                                                         {
                                                             // количество дней со дня создания
-                                                            DateTime created = product.CreatedOnUtc;
-                                                            tSource = (int)((DateTime.UtcNow - created).TotalDays);
+                                                            tSource = (int)((DateTime.UtcNow - product.CreatedOnUtc).TotalDays);
                                                         }
 
                                                         if (metaTagCondition.ConditionPropertyId == (int)ConditionProductAdjustment.Quantity)
@@ -842,7 +841,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 
 
                                                             if (old > decimal.Zero && old > price)
-                                                                discount = Math.Round((old - price) / old * (decimal)100, 0);
+                                                                discount = Math.Round((old - price) / old * 100, 0);
 
 
                                                             decimal? special = await product.GetSpecialPriceAsync(); 
@@ -853,7 +852,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                                 (price > special.Value)
                                                                )
                                                             {
-                                                                decimal special_discount = Math.Round((price - (decimal)special) / price * (decimal)100, 0);
+                                                                decimal special_discount = Math.Round((price - (decimal)special) / price * 100, 0);
                                                                 if (special_discount > discount)
                                                                     discount = special_discount;
                                                             }
@@ -861,22 +860,22 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                         }
 
                                                         if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo &&
-                                                            tSource != (decimal)metaTagCondition.ConditionValueId)
+                                                            tSource != metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
                                                         else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo &&
-                                                                    tSource == (decimal)metaTagCondition.ConditionValueId)
+                                                                    tSource == metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
                                                         else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.LessThan &&
-                                                                    tSource >= (decimal)metaTagCondition.ConditionValueId)
+                                                                    tSource >= metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
                                                         else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.GreaterThan &&
-                                                                    tSource <= (decimal)metaTagCondition.ConditionValueId)
+                                                                    tSource <= metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
                                                         else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.GreaterThanOrEqualTo &&
-                                                                    tSource < (decimal)metaTagCondition.ConditionValueId)
+                                                                    tSource < metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
                                                         else if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.LessThanOrEqualTo &&
-                                                                    tSource > (decimal)metaTagCondition.ConditionValueId)
+                                                                    tSource > metaTagCondition.ConditionValueId)
                                                             hasWrongCondition = true;
 
                                                         break;
