@@ -145,11 +145,11 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
             || metaTagType.Value == MetaTagType.BlogPostTagPage)
         {
             //a pagenumber= above 1 means we are on the second page onwards
-            if ((_webHelper.GetThisPageUrl(true) ?? "").ToLower().Contains("pagenumber="))
+            if ((_webHelper.GetThisPageUrl(true) ?? "").ToLower().Contains(PAGE_NUMBER + "="))
             {
                 try
                 {
-                    _pageNo = _webHelper.QueryString<int>("pagenumber");
+                    _pageNo = _webHelper.QueryString<int>(PAGE_NUMBER);
                 }
                 catch { }
                 
@@ -585,10 +585,6 @@ public class MetaTagNopHtmlHelper : NopHtmlHelper
 
     public override async Task<IHtmlContent> GenerateMetaKeywordsAsync(string part)
     {
-        if (!_settings.Enabled)
-        {
-            return await base.GenerateMetaKeywordsAsync(part);
-        }
         if (!_settings.Enabled)
         {
             return await base.GenerateMetaKeywordsAsync(part);
