@@ -139,7 +139,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
             pluginNode.ChildNodes.Add(configureNode);
 
             //meta tags management
-            var _metaTagManagementNode = new SiteMapNode()
+            var metaTagManagementNode = new SiteMapNode()
             {
                 Title = await localizationService.GetResourceAsync("Plugins.ZENDATRAMetaTagManager.Administration.ManageMetaTags"),
                 ControllerName = "",
@@ -150,7 +150,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
                 SystemName = "ZENDATRA MetaTags management",
                 IconClass = "far fa-dot-circle",
             };
-            pluginNode.ChildNodes.Add(_metaTagManagementNode);
+            pluginNode.ChildNodes.Add(metaTagManagementNode);
         }
 
         /// <summary>
