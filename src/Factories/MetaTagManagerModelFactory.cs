@@ -332,15 +332,15 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
     /// <returns>Meta tag condition list model</returns>
     public virtual async Task<MetaTagConditionListModel> PrepareMetaTagConditionListModelAsync(MetaTagConditionSearchModel searchModel)
     {
-        var metaTagCondition = (await _metaTagManagerService.GetMetaTagConditionsByMetaTagIdAsync(
+        var metaTagConditions = (await _metaTagManagerService.GetMetaTagConditionsByMetaTagIdAsync(
             searchModel.MetaTagId, false)).ToPagedList(searchModel);
 
         var specificationAttributes = await _specificationAttributeService.GetSpecificationAttributesAsync(0, int.MaxValue);
 
                 //prepare grid model
-        var model = await new MetaTagConditionListModel().PrepareToGridAsync(searchModel, metaTagCondition, () =>
+        var model = await new MetaTagConditionListModel().PrepareToGridAsync(searchModel, metaTagConditions, () =>
         {
-            return metaTagCondition.SelectAwait(async x =>
+            return metaTagConditions.SelectAwait(async x =>
             {
                 var conditionModel = new MetaTagConditionModel
                 {
@@ -620,13 +620,13 @@ public class MetaTagManagerModelFactory : IMetaTagManagerModelFactory
         var categoryId = 0;
         var manufacturerId = 0;
 
-        if (searchModel.EntityGroup.Equals("product", StringComparison.InvariantCultureIgnoreCase))
+        if (searchModel.EntityGroup.Equals(ZENDATRAKeyNames.ADDON_CONDITION_ENTITY_GROUP_PRODUCT, StringComparison.InvariantCultureIgnoreCase))
             productId = searchModel.EntityId;//set product Id 
 
-        if (searchModel.EntityGroup.Equals("category", StringComparison.InvariantCultureIgnoreCase))
+        if (searchModel.EntityGroup.Equals(ZENDATRAKeyNames.ADDON_CONDITION_ENTITY_GROUP_CATEGORY, StringComparison.InvariantCultureIgnoreCase))
             categoryId = searchModel.EntityId;//set category Id 
 
-        if (searchModel.EntityGroup.Equals("manufacturer", StringComparison.InvariantCultureIgnoreCase))
+        if (searchModel.EntityGroup.Equals(ZENDATRAKeyNames.ADDON_CONDITION_ENTITY_GROUP_MANUFACTURER, StringComparison.InvariantCultureIgnoreCase))
             manufacturerId = searchModel.EntityId;//set manufacturer Id 
 
         if (productId == 0 &&categoryId == 0 &&manufacturerId == 0)

@@ -732,19 +732,19 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                                         }
                                                         break;
                                                     case ConditionProductAdjustment.HasOldPrice:
-                                                        //isDiscont [9]
+                                                        //HasOldPrice [9]
                                                         //-------------
-                                                        var isDiscount = false;
+                                                        var hasOldPrice = false;
                                                         if (metaTagCondition.ConditionValueId > 0)
                                                         {
-                                                            isDiscount = true;
+                                                            hasOldPrice = true;
                                                         }
 
-                                                        var isDiscont = product.OldPrice > decimal.Zero && product.OldPrice > product.Price;
+                                                        var productHasOldPrice = product.OldPrice > decimal.Zero && product.OldPrice > product.Price;
 
                                                         if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.EqualTo)
                                                         {
-                                                            if (isDiscont != isDiscount)
+                                                            if (productHasOldPrice != hasOldPrice)
                                                             {
                                                                 hasWrongCondition = true;
                                                                 break;
@@ -753,7 +753,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
 
                                                         if (metaTagCondition.ConditionOperator == ConditionOperatorAdjustment.NotEqualTo)
                                                         {
-                                                            if (isDiscont == isDiscount)
+                                                            if (productHasOldPrice == hasOldPrice)
                                                             {
                                                                 hasWrongCondition = true;
                                                                 break;
