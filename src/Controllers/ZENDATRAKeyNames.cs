@@ -22,6 +22,6 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
         public const string ADDON_LOCALE_KEY_NOTALLOWED_NOPHTMLHELPER = "Plugins.ZENDATRA.MetaTagManager.FatalError.NotAllowedNopHtmlHelper";
         public const string ADDON_LOCALE_KEY_SETTING_UPDATED = "Plugins.ZENDATRA.MetaTagManager.SettingsUpdated";
 
-        public const string ADDON_MIMI_TYPE_ZIP = "application/zip";
+        public const string ADDON_MIME_TYPE_ZIP = "application/zip";
     }
 }

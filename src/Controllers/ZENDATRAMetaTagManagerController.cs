@@ -295,7 +295,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Controllers
             byte[] fileBytes = await _logger.ReadAllBytesAsync();
             if (fileBytes != null)
             {
-                return File(fileBytes, ZENDATRAKeyNames.ADDON_MIMI_TYPE_ZIP, Path.GetFileName(_logger.GetLogFilePath()));
+                return File(fileBytes, ZENDATRAKeyNames.ADDON_MIME_TYPE_ZIP, Path.GetFileName(_logger.GetLogFilePath()));
             }
             else
             {
