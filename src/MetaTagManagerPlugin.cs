@@ -191,7 +191,7 @@ namespace MelveVo.Plugin.Misc.MetaTagManager
         public override async Task UninstallAsync()
         {
             //locales
-            await InstallLocaleResources.UnInstallAsync("ZENDATRA.MetaTagManager");
+            await InstallLocaleResources.UnInstallAsync(PluginLog.SystemName);
 
             //settings
             var settingService = EngineContext.Current.Resolve<ISettingService>();
