@@ -498,10 +498,10 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                 break;
                             case MetaTagType.Product:
 
-                                var productCk = _staticCacheManager.PrepareKeyForDefaultCache(
+                                var cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(
                                      ModelCacheEventConsumer.MetaTag_Products_CacheKey, metaTag.Id);
 
-                                var metaTagProducts = await _staticCacheManager.GetAsync(productCk,
+                                var metaTagProducts = await _staticCacheManager.GetAsync(cacheKey,
                                     async () => await _metaTagProductMapRepository.Table.Where(mp => mp.MetaTagId == metaTag.Id).ToListAsync());
 
                                 if (metaTagProducts.Any(c => c.ProductId == entityId))
@@ -515,10 +515,10 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                 }
 
                                 //check categoryes
-                                productCk = _staticCacheManager.PrepareKeyForDefaultCache(
+                                cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(
                                      ModelCacheEventConsumer.MetaTag_Categories_CacheKey, metaTag.Id);
 
-                                var metaTagCategories1 = await _staticCacheManager.GetAsync(productCk,
+                                var metaTagCategories1 = await _staticCacheManager.GetAsync(cacheKey,
                                     async () => (await GetMetaTagCategoriesByMetaTagIdAsync(metaTag.Id)).ToList());
 
                                 if (metaTagCategories1.Any())
@@ -547,10 +547,10 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                 }
 
                                 //check Manufacturers
-                                productCk = _staticCacheManager.PrepareKeyForDefaultCache(
+                                cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(
                                      ModelCacheEventConsumer.MetaTag_Manufacturers_CacheKey, metaTag.Id);
 
-                                var metaTagManufacturers1 = await _staticCacheManager.GetAsync(productCk,
+                                var metaTagManufacturers1 = await _staticCacheManager.GetAsync(cacheKey,
                                     async () => (await GetMetaTagManufacturersByMetaTagIdAsync(metaTag.Id)).ToList());
 
                                 if (metaTagManufacturers1.Any())
@@ -571,10 +571,10 @@ namespace MelveVo.Plugin.Misc.MetaTagManager.Services
                                     }
                                 }
 
-                                productCk = _staticCacheManager.PrepareKeyForDefaultCache(
+                                cacheKey = _staticCacheManager.PrepareKeyForDefaultCache(
                                      ModelCacheEventConsumer.MetaTag_Conditions_CacheKey, metaTag.Id);
 
-                                var metaTagConditions = await _staticCacheManager.GetAsync(productCk,
+                                var metaTagConditions = await _staticCacheManager.GetAsync(cacheKey,
                                     async () => (await GetMetaTagConditionsByMetaTagIdAsync(metaTag.Id)).ToList());
 
                                 if (!metaTagConditions.Any())
